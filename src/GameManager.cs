@@ -148,6 +148,7 @@ public class GameManager : MonoBehaviour
         else
         {
             Debug.Log("No more levels. Returning to main menu.");
+            Time.timeScale = 1f;
             UnityEngine.SceneManagement.SceneManager.LoadScene(0);
         }
     }
