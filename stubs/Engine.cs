@@ -23,7 +23,7 @@ public class Object
 
     public static void Destroy(Object obj) => Host.doomed.Add((GameObject)obj);
     public static void DontDestroyOnLoad(Object target) => ((GameObject)target).kept = true;
-    public static T FindAnyObjectByType<T>() where T : Object => Host.Live().SelectMany(g => g.components).OfType<T>().FirstOrDefault();
+    public static T FindAnyObjectByType<T>() where T : Object => Host.All<T>().FirstOrDefault();
     public static T FindFirstObjectByType<T>() where T : Object => FindAnyObjectByType<T>();
 
     public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
@@ -234,8 +234,9 @@ public static class Host
             Wake(b);
     }
 
-    internal static IEnumerable<GameObject> Live() => objects.Where(g => !g.gone && !g.prefab && g.activeInHierarchy).ToList();
-    static List<MonoBehaviour> Behaviours() => Live().SelectMany(g => g.components).OfType<MonoBehaviour>().Where(b => b.enabled).ToList();
+    // The components of every active object in the loaded scenes, prefabs left out.
+    internal static List<T> All<T>() => objects.Where(g => !g.gone && !g.prefab && g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().ToList();
+    static List<MonoBehaviour> Behaviours() => All<MonoBehaviour>().Where(b => b.enabled).ToList();
 
     internal static List<MonoBehaviour> Tree(GameObject g) =>
         g.components.OfType<MonoBehaviour>().Concat(g.transform.children.SelectMany(c => Tree(c.gameObject))).ToList();
@@ -311,7 +312,7 @@ public static class Host
         foreach (var b in Behaviours().Where(b => b.started)) if (b.isActiveAndEnabled) b.Send("Update");
         if (click != null)
         {
-            var button = Live().Select(g => g.GetComponent<Button>()).FirstOrDefault(b => b != null && b.gameObject.name == click);
+            var button = All<Button>().Find(b => b.gameObject.name == click);
             if (button != null) button.onClick.Invoke();
             else Console.WriteLine("No active button named " + click);
             click = null;
@@ -323,7 +324,7 @@ public static class Host
             invokes.Remove(i);
             if (i.b != null) i.b.Send(i.method);
         }
-        foreach (var animator in Live().SelectMany(g => g.components).OfType<Animator>().ToList())
+        foreach (var animator in All<Animator>())
             foreach (var e in animator.events.Where(e => Time.time >= e.due - 1e-4f).ToList())
             {
                 animator.events.Remove(e);

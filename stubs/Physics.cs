@@ -39,7 +39,7 @@ public static class Physics2D
 {
     internal static HashSet<(BoxCollider2D, BoxCollider2D)> touching = new();
 
-    static List<BoxCollider2D> Boxes() => Host.Live().SelectMany(g => g.components).OfType<BoxCollider2D>().Where(b => b.enabled).ToList();
+    static List<BoxCollider2D> Boxes() => Host.All<BoxCollider2D>().FindAll(b => b.enabled);
     static bool OnLayer(Component c, int mask) => (mask & (1 << c.gameObject.layer)) != 0;
 
     // How far apart two boxes are along x and y; negative where they overlap.
@@ -69,7 +69,7 @@ public static class Physics2D
     {
         float dt = Time.deltaTime;
         var boxes = Boxes();
-        foreach (var body in Host.Live().SelectMany(g => g.components).OfType<Rigidbody2D>().ToList())
+        foreach (var body in Host.All<Rigidbody2D>())
         {
             Vector2 v = body.linearVelocity + new Vector2(0, -9.81f * body.gravityScale * dt);
             Vector2 from = body.transform.position;
