@@ -61,7 +61,7 @@ public static class Physics2D
 
     public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle, int layerMask)
     {
-        return Boxes().Where(b => OnLayer(b, layerMask) && Gap(b, point, size).x < 0 && Gap(b, point, size).y < 0).ToArray();
+        return Boxes().Where(b => OnLayer(b, layerMask) && Gap(b, point, size) is Vector2 gap && gap.x < 0 && gap.y < 0).ToArray();
     }
 
     /// <summary>One physics step: gravity, movement, landing on solid boxes, then contact messages.</summary>
@@ -75,7 +75,8 @@ public static class Physics2D
             Vector2 from = body.transform.position;
             Vector2 to = from + v * dt;
             var own = body.GetComponent<BoxCollider2D>();
-            foreach (var b in boxes.Where(b => own != null && !own.isTrigger && !b.isTrigger && b.gameObject != body.gameObject && v.y <= 0))
+            bool falling = own != null && !own.isTrigger && v.y <= 0;
+            foreach (var b in boxes.Where(b => falling && !b.isTrigger && b.gameObject != body.gameObject))
             {
                 float top = b.transform.position.y + b.size.y / 2, half = own.size.y / 2;
                 if (from.y - half >= top - 0.02f && to.y - half <= top && Gap(b, to, own.size).x < 0)

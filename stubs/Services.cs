@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine, not Unity itself: animator, sprites, sound lines, the keyboard,
-// scenes, UI, texts, preferences and the Input System, each doing the plain work the game asks of it.
+// scenes, UI, texts and preferences, each doing the plain work the game asks of it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
