@@ -75,7 +75,6 @@ public class PlayerController : MonoBehaviour
         inputActions.Player.Jump.performed -= OnJumpPerformed;
         inputActions.Player.Attack.performed -= OnAttackPerformed;
         inputActions.Player.Disable();
-        inputActions.Dispose();
     }
 
     void OnDestroy()

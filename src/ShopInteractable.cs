@@ -32,6 +32,10 @@ public class ShopInteractable : MonoBehaviour
         inputActions.Player.Interact.performed -= OnInteract;
         inputActions.Player.Cancel.performed -= OnCancel;
         inputActions.Player.Disable();
+    }
+
+    private void OnDestroy()
+    {
         inputActions.Dispose();
     }
 

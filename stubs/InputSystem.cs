@@ -10,13 +10,19 @@ public enum InputActionType { Value, Button, PassThrough }
 public class InputActionMap : IDisposable
 {
     internal readonly List<InputAction> actions = new();
+    bool disposed;
     public string name { get; }
     public InputActionMap(string name) { this.name = name; }
 
     public InputAction FindAction(string actionNameOrId) => actions.Find(a => a.name == actionNameOrId);
-    public void Enable() => actions.ForEach(a => a.Enable());
+    public void Enable()
+    {
+        if (disposed) throw new ObjectDisposedException(name);
+        actions.ForEach(a => a.Enable());
+    }
+
     public void Disable() => actions.ForEach(a => a.Disable());
-    public void Dispose() => Disable();
+    public void Dispose() { Disable(); disposed = true; }
 }
 
 public class InputAction

@@ -256,7 +256,9 @@ public class GameTests
         Cursor.visible = false;
         Play("click Play", "hold D", "wait 44", "release D", "wait 1");
         Assert.True(Shown("PressE"));
-        Play("press E");
+        Find("Shop").SetActive(false);
+        Find("Shop").SetActive(true);
+        Play("wait 1", "press E");
         Assert.True(Shown("ShopPanel"));
         Assert.False(Shown("PressE"));
         Assert.Equal(0f, Time.timeScale);
