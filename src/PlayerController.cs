@@ -218,10 +218,9 @@ public class PlayerController : MonoBehaviour
         if (slashPrefab != null)
         {
             float slashOffsetX = 0.5f; // ระยะห่างจาก attackPoint
-            float direction2 = isFacingRight ? 1f : -1f;
 
-            Vector3 spawnOffset = attackPoint.position + new Vector3(slashOffsetX * direction2, 0, 0);
-            GameObject slash = Instantiate(slashPrefab, spawnOffset, Quaternion.identity);
+            Vector3 spawnPosition = attackPoint.position + new Vector3(slashOffsetX * direction, 0, 0);
+            GameObject slash = Instantiate(slashPrefab, spawnPosition, Quaternion.identity);
 
             // พลิกภาพแบบ Scale.X เท่านั้น (ไม่พลิก position)
             Vector3 slashScale = slash.transform.localScale;
