@@ -78,7 +78,7 @@ public class DialogSystem : MonoBehaviour
         isTyping = true;
         messageText.text = "";
 
-        foreach (char letter in line.ToCharArray())
+        foreach (char letter in line)
         {
             messageText.text += letter;
             // A 40-character line takes about 1.2s at 0.03s per letter. WaitForSeconds counts
