@@ -84,7 +84,6 @@ public class Component : Object
 {
     public GameObject gameObject { get; internal set; }
     public Transform transform => gameObject.transform;
-    public string tag => gameObject.tag;
     public T GetComponent<T>() => gameObject.GetComponent<T>();
     public bool CompareTag(string value) => gameObject.CompareTag(value);
 }

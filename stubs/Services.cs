@@ -42,19 +42,9 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public bool isPlaying { get; private set; }
 
-        public void Play()
-        {
-            isPlaying = true;
-            Console.WriteLine("[audio] " + clip?.name + (loop ? " (loop)" : ""));
-        }
-
-        public void Stop()
-        {
-            isPlaying = false;
-            Console.WriteLine("[audio] stop " + clip?.name);
-        }
+        public void Play() => Console.WriteLine("[audio] " + clip?.name + (loop ? " (loop)" : ""));
+        public void Stop() => Console.WriteLine("[audio] stop " + clip?.name);
 
         public void PlayOneShot(AudioClip oneShot) => Console.WriteLine("[audio] " + oneShot?.name);
     }
@@ -138,9 +128,8 @@ namespace UnityEngine.UI
     public class Slider : Behaviour
     {
         float current, max = 1;
-        public float minValue;
         public float maxValue { get => max; set { max = value; this.value = current; } }
-        public float value { get => current; set => current = Math.Clamp(value, minValue, max); }
+        public float value { get => current; set => current = Math.Clamp(value, 0, max); }
     }
 }
 

@@ -25,8 +25,6 @@ public struct Vector3
     public float x, y, z;
     public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 
-    public static Vector3 zero => new(0, 0, 0);
-
     public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
     public static Vector3 operator -(Vector3 a, Vector3 b) => new(a.x - b.x, a.y - b.y, a.z - b.z);
     public static Vector3 operator *(Vector3 a, float d) => new(a.x * d, a.y * d, a.z * d);
@@ -93,7 +91,7 @@ public struct LayerMask
 
 public enum KeyCode { None, Space, Escape, UpArrow, DownArrow, LeftArrow, RightArrow, A, D, E, J, S, W }
 
-public enum CursorLockMode { None, Locked, Confined }
+public enum CursorLockMode { None }
 
 public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
 public class SerializeField : Attribute { }
